@@ -36,6 +36,7 @@ namespace BRASATEC.Forms.Controls
         private readonly Rectangle rectToggle     = new Rectangle(8, 2, 11, 11);
 
         private bool bCollapsed                   = false;
+        private bool bDrawBox                     = true;
 
         /// <summary>
         /// Recorded only through the Size declared here, and only while expanded.
@@ -60,6 +61,16 @@ namespace BRASATEC.Forms.Controls
             get { return iCollapsedHeight; }
         }
 
+
+        /// <summary>
+        /// Whether the box frame is drawn around the contents; the caption and toggle always are.
+        /// </summary>
+        [DefaultValue(true)]
+        public bool DrawBox
+        {
+            get { return bDrawBox; }
+            set { bDrawBox = value; Invalidate(); }
+        }
 
         [DefaultValue(false)]
         public bool IsCollapsed

@@ -9,8 +9,6 @@ using System.Windows.Forms.Design;
 using System.Windows.Forms.VisualStyles;
 using ContentAlignment = System.Windows.Forms.VisualStyles.ContentAlignment;
 
-using BRASATEC.Forms.Constants;
-
 namespace BRASATEC.Forms.Controls
 {
 	public class RadioPanel : GroupBox
