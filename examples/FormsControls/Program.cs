@@ -1,12 +1,14 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using BRASATEC.Data;
+using BRASATEC.Data.Conjoint;
 using BRASATEC.Forms.Controls;
 
 namespace FormsControls
 {
     /// <summary>
-    /// Shows each control of BRASATEC.Forms.Controls on one form.
+    /// Shows each control of BRASATEC.Forms.Controls on one form, and an AttributeModelView.
     /// </summary>
     static class Program
     {
@@ -14,7 +16,7 @@ namespace FormsControls
         static void Main()
         {
             Application.EnableVisualStyles();
-            Form form = new Form { Text = "BRASATEC Forms Controls", ClientSize = new Size(1100, 700) };
+            Form form = new Form { Text = "BRASATEC Forms Controls", ClientSize = new Size(1100, 900) };
 
             var label = new AutoWrapLabel { Location = new Point(10, 10), Width = 250, Text = "AutoWrapLabel: this text wraps at the label's width, and the label grows to fit it." };
             var radioBox1 = new RadioGroupBox { Location = new Point(10, 80), Size = new Size(250, 60), Text = "RadioGroupBox one", Checked = true };
@@ -52,8 +54,22 @@ namespace FormsControls
             restore.Panel1.Controls.Add(new Label { Location = new Point(10, 10), AutoSize = true, Text = "RestoreContainer" });
             restore.RestoreClicked += (s, e) => MessageBox.Show("Restore defaults");
 
-            form.Controls.AddRange(new Control[] { label, radioBox1, radioBox2, checkPanel, groupPanel, radioPanel1, radioPanel2,
+            var model = new AttributeModel();
+            model.AddAttribute("Brand", VariableDataType.Nominal, AttributeCodingMethod.PartWorth, AttributeRankOrder.NotRank, false);
+            model.AddAttribute("Price", VariableDataType.Continuous, AttributeCodingMethod.Linear, AttributeRankOrder.BestToWorst, true);
+            model.AddAttribute("Size", VariableDataType.Nominal, AttributeCodingMethod.PartWorth, AttributeRankOrder.NotRank, false);
+            foreach (string level in new[] { "Acme", "Globex", "Initech" })
+                model.AddAttributeLevel(0, level, 0);
+            foreach (double price in new[] { 1.99, 2.49, 2.99 })
+                model.AddAttributeLevel(1, "$" + price, price);
+            model.AddAttributeLevel(2, "Small", 1);
+            model.AddAttributeLevel(2, "Large", 2);
+            model.AddInteraction(0, 2);
+            var modelView = new AttributeModelView { Location = new Point(10, 440), Size = new Size(1080, 450) };
+
+            form.Controls.AddRange(new Control[] { modelView, label, radioBox1, radioBox2, checkPanel, groupPanel, radioPanel1, radioPanel2,
                 collapsible, checkedList, multi, radioList, restore });
+            modelView.Initialize(model, null, null);
             Application.Run(form);
         }
     }
