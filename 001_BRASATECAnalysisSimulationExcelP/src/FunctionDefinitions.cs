@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BRASATEC.Data;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Analysis.Simulation.Conjoint;
 using System.Globalization;
