@@ -105,7 +105,7 @@ namespace BRASATEC.Windows.Simulation.Conjoint
                 vm.ExternalReadOnly = externalreadonly;
                 // A missing setting defaults to "True", so tables start expanded the first time
                 // they are shown.
-                vm.IsExpanded = ApplicationSettingsHelper.Get(exerciselabel + "." + utilityrun + "." + this.SettingsBasePrefix + ".PricingTable" + i, Boolean.TrueString) == Boolean.TrueString;
+                vm.IsExpanded = ApplicationSettingsHelper.Get(exerciselabel + "." + utilityrun + "." + this.SettingsBasePrefix + ".PricingTable" + this.PricingTables.Count, Boolean.TrueString) == Boolean.TrueString;
                 // Labels are made unique across all tables. Two tables priced on the same
                 // attribute get distinct names, and removing a table releases its name in
                 // RemovePricingTable.
