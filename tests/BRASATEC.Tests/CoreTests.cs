@@ -41,16 +41,25 @@ namespace BRASATEC.Tests
             return model;
         }
 
+        /// <summary>
+        /// Shows the view on a form, over the model, as a program hosts it.
+        /// </summary>
+        private static Form HostView(AttributeModelView view, IAttributeModel model)
+        {
+            var form = new Form { Width = 800, Height = 700 };
+            form.Controls.Add(view);
+            form.Show();
+            view.Initialize(model, null, null);
+            return form;
+        }
+
         [Fact]
         public void AttributeModelView_ShowsTheModelAndWritesEditsBack()
         {
             var model = SampleModel();
             var view = new AttributeModelView { Dock = DockStyle.Fill };
-            using (var form = new Form { Width = 800, Height = 700 })
+            using (HostView(view, model))
             {
-                form.Controls.Add(view);
-                form.Show();
-                view.Initialize(model, null, null);
                 var attributes = Field<System.Windows.Forms.DataGridView>(view, "gridAttributes");
                 var levels = Field<System.Windows.Forms.DataGridView>(view, "gridLevels");
                 var interactions = Field<ListView>(view, "lvInteractions");
@@ -61,7 +70,7 @@ namespace BRASATEC.Tests
                 Assert.Equal(AttributeCodingMethod.Linear, attributes[1, 1].Value);
                 Assert.Equal(AttributeRankOrder.BestToWorst, attributes[2, 1].Value);
                 Assert.Equal(new[] { "A", "B", "C" }, levels.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value));
-                Assert.Equal(1, interactions.Items.Count);
+                Assert.Single(interactions.Items);
                 Assert.Equal("Brand (Part Worth, 3 levels)", interactions.Items[0].SubItems[0].Text);
                 Assert.Equal("2", interactions.Items[0].SubItems[2].Text);
                 Assert.Equal("[1 interaction(s), 2 total interaction terms]", totals.Text);
@@ -96,11 +105,8 @@ namespace BRASATEC.Tests
         {
             var model = SampleModel();
             var view = new AttributeModelView { Dock = DockStyle.Fill };
-            using (var form = new Form { Width = 800, Height = 700 })
+            using (HostView(view, model))
             {
-                form.Controls.Add(view);
-                form.Show();
-                view.Initialize(model, null, null);
                 var attributes = Field<System.Windows.Forms.DataGridView>(view, "gridAttributes");
                 var split = Field<SplitContainer>(view, "splitContainerAttInt");
 
@@ -110,6 +116,15 @@ namespace BRASATEC.Tests
                 Clipboard.SetText("Make\r\nCost\r\n");
                 Field<ToolStripButton>(view, "tsbtPasteAttLabels").PerformClick();
                 Assert.Equal(new[] { "Make", "Cost", "Size" }, Enumerable.Range(0, 3).Select(model.GetAttributeLabel));
+
+                // Ctrl+V in the grid pastes from the current cell; the designer lets no space
+                // split the columns.
+                Clipboard.SetText("Big Size");
+                attributes.CurrentCell = attributes[0, 2];
+                var message = new Message();
+                var args = new object[] { message, Keys.Control | Keys.V };
+                Assert.True((bool)attributes.GetType().GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(attributes, args));
+                Assert.Equal("Big Size", model.GetAttributeLabel(2));
 
                 var showHide = Field<ToolStripButton>(view, "tsbtShowHideInteractions");
                 int shown = split.SplitterDistance;
