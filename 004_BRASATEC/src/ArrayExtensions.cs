@@ -23,7 +23,7 @@ namespace BRASATEC
 		/// </summary>
 		public static bool CompareTo<T>(this T[] array, T[] other)
 		{
-			return other != null && array.Length == other.Length && array.SequenceEqual(other);
+			return other != null && array.SequenceEqual(other);
 		}
 
 		/// <summary>

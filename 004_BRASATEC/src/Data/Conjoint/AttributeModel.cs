@@ -83,9 +83,9 @@ namespace BRASATEC.Data.Conjoint
 
 		/// <summary>
 		/// The number of parameters the attribute's coding estimates. Part-worth (and categorical)
-		/// coding has one per level but the reference level, piecewise coding one slope per segment between
-		/// neighbouring levels, linear and log-linear coding one slope, user-specified coding its
-		/// one user-coded column, and an excluded attribute none.
+		/// coding has one per level but the reference level, piecewise coding one slope per
+		/// segment between neighbouring levels, linear and log-linear coding one slope,
+		/// user-specified coding its one user-coded column, and an excluded attribute none.
 		/// </summary>
 		public int GetAttributeParameterCount(int iAtt)
 		{
