@@ -178,7 +178,7 @@ namespace BRASATEC.Windows.Simulation.Conjoint
             return this.ConditionalPriceRows.Select(row =>
             {
                 double value;
-                return double.TryParse(Convert.ToString(row[ValueColumn]), NumberStyles.Float, CultureInfo.CurrentCulture, out value) ? value : double.NaN;
+                return double.TryParse(Convert.ToString(row[ValueColumn]), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out value) ? value : double.NaN;
             }).ToArray();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using BRASATEC.Data;
 using BRASATEC.Data.Conjoint;
@@ -233,6 +234,31 @@ namespace BRASATEC.Tests
             sizeByPrice.ConditionalPriceRows[1]["Value"] = "2";
             sizeByPrice.ConditionalPriceRows[1]["Displayed Text"] = "L";
             Assert.Equal("Circular on 'Price'.", error());
+        }
+
+        [Fact]
+        public void ConditionalPricingDialog_SavesAValueWithAThousandsSeparator()
+        {
+            var model = PricingModel();
+            var local = new ConditionalPriceInfo();
+            var vm = ConditionalPricingViewModel.Create(null, local, model, "Exercise", "Run", false);
+            var table = FreshTable(vm, model, 1, 2);
+            string[] values = { "1", "2", 1250.5.ToString("N1", CultureInfo.CurrentCulture) };
+            for (int i = 0; i < 3; i++)
+            {
+                table.ConditionalPriceRows[i]["Value"] = values[i];
+                table.ConditionalPriceRows[i]["Displayed Text"] = "$" + values[i];
+            }
+            Assert.True(vm.CloseWindowSaveCommand.CanExecute(null), vm.ErrorText);
+            vm.FromViewModel(new ConditionalPriceInfo(), local);
+
+            int price = -1;
+            int[] atts = null;
+            int[][] tuples = null;
+            double[] saved = null;
+            string[] labels = null;
+            local.GetTable(0, ref price, ref atts, ref tuples, ref saved, ref labels);
+            Assert.Equal(new[] { 1, 2, 1250.5 }, saved.Take(3));
         }
 
         [Fact]
