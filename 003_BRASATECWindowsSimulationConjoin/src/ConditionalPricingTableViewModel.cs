@@ -3,7 +3,6 @@ using BRASATEC.Windows.Application;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -178,7 +177,7 @@ namespace BRASATEC.Windows.Simulation.Conjoint
             return this.ConditionalPriceRows.Select(row =>
             {
                 double value;
-                return double.TryParse(Convert.ToString(row[ValueColumn]), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out value) ? value : double.NaN;
+                return double.TryParse(Convert.ToString(row[ValueColumn]), out value) ? value : double.NaN;
             }).ToArray();
         }
 
