@@ -16,7 +16,8 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
     public class FunctionDefinitions
     {
         /// <summary>
-        /// Stays null until the first successful rebuild; recalc is forced while it is null.
+        /// Stays null until the first successful rebuild and again after a failed call; recalc is
+        /// forced while it is null.
         /// </summary>
         private static ISimulationMethod rfc = null;
         private static bool[] currentmask = null;
@@ -43,7 +44,7 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
                 bool[] mask = new bool[includes.ColumnCount()];
                 // Only the first row of includes is read, one flag per column; a nonzero value
                 // includes the product.
-                for (int i = 0; i < includes.Length; i++)
+                for (int i = 0; i < mask.Length; i++)
                     mask[i] = includes[0, i] != 0;
 
                 // Each input is compared against the snapshot from the last call; any difference,
@@ -126,7 +127,7 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
                 // of the workbook's locale.
                 return string.Join(",", productsums.Unmask(mask).Select(x => x.ToString(CultureInfo.InvariantCulture)).ToArray());
             }
-            catch (Exception e) { return e.Message; }
+            catch (Exception e) { rfc = null; return e.Message; }
         }
 
         /// <summary>

@@ -37,6 +37,11 @@ namespace BRASATEC.Tests
         /// </summary>
         private static string Rfc(string id, double[] utilities, double[,] options, double[] includes, bool none, object[,] attmodel = null)
         {
+            return Rfc(id, utilities, options, Row(includes), none, attmodel);
+        }
+
+        private static string Rfc(string id, double[] utilities, double[,] options, double[,] includes, bool none, object[,] attmodel = null)
+        {
             int products = options.GetLength(0);
             double[,] coded = new double[products + 1, 4];
             for (int p = 0; p < products; p++)
@@ -45,7 +50,7 @@ namespace BRASATEC.Tests
             coded[products, 3] = 1;
             if (!none)
                 coded = Rows(coded, products);
-            return (string)FunctionDefinitions.RFC(id, Row(utilities), (double[,])options.Clone(), coded, Row(includes), attmodel ?? AttributeModel(), none, 10);
+            return (string)FunctionDefinitions.RFC(id, Row(utilities), (double[,])options.Clone(), coded, includes, attmodel ?? AttributeModel(), none, 10);
         }
 
         private static double[,] Row(double[] values)
@@ -81,6 +86,8 @@ namespace BRASATEC.Tests
             Assert.True(shares[0] > 0 && shares[2] > 0);
             Assert.Equal(result, Rfc("R1", new[] { 0.5, 0.2, -0.1, 0.0 }, ThreeProducts, new double[] { 1, 0, 1, 0 }, true));
             Assert.NotEqual(result, Rfc("R2", new[] { 0.5, 0.2, -0.1, 0.0 }, ThreeProducts, new double[] { 1, 0, 1, 0 }, true));
+            // Only the first row of a taller includes range counts.
+            Assert.Equal(result, Rfc("R1", new[] { 0.5, 0.2, -0.1, 0.0 }, ThreeProducts, new double[,] { { 1, 0, 1, 0 }, { 1, 1, 1, 1 } }, true));
         }
 
         [Fact]
@@ -143,6 +150,13 @@ namespace BRASATEC.Tests
             string shares = Rfc("R1", new[] { 0.1, 0.2, 0.3 }, ThreeProducts, new double[] { 1, 1, 1 }, false);
             Assert.Throws<IndexOutOfRangeException>(() => FunctionDefinitions.GetShare(shares, 3));
             Assert.Throws<FormatException>(() => FunctionDefinitions.GetShare((string)result, 0));
+
+            // A failed rebuild is tried again on the next call, not skipped for the last simulator.
+            object[,] badModel = AttributeModel();
+            badModel[1, 2] = "Nonsense";
+            string failed = Rfc("R1", new[] { 0.1, 0.2, 0.3 }, ThreeProducts, new double[] { 1, 1, 1 }, false, badModel);
+            Assert.Equal("'Nonsense' is not a AttributeCodingMethod.", failed);
+            Assert.Equal(failed, Rfc("R1", new[] { 0.1, 0.2, 0.3 }, ThreeProducts, new double[] { 1, 1, 1 }, false, badModel));
         }
     }
 }
