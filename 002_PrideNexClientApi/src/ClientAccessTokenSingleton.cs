@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using PrideNex.Configuration;
 using PrideNex.Models;
@@ -20,6 +21,10 @@ namespace PrideNex.ClientApi
         /// requested.
         /// </summary>
         private static ClientAccessToken clientAccessToken;
+        /// <summary>
+        /// Held by Token and TokenAsync while they read, fetch and return the cached token.
+        /// </summary>
+        private static readonly SemaphoreSlim cacheLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// Singleton instance for fetching a Client token.
@@ -37,32 +42,40 @@ namespace PrideNex.ClientApi
         /// <returns>A valid <see cref="ClientAccessToken"/></returns>
         public async Task<ClientAccessToken> TokenAsync(string scope = null)
         {
-            // A scope change forces a new fetch, so alternating calls with scopes "a", "b", "a"
-            // request three tokens. A null scope matches a cached null scope.
-            if (clientAccessToken == null || clientAccessToken.IsExpired || clientAccessToken.Scope != scope)
+            await cacheLock.WaitAsync();
+            try
             {
-                var response = await new OAuth2Client(
-                                    new Uri(OpenIdConfigurationManager.TokenEndpoint),
-                                    OpenIdConfigurationManager.ClientCredentialsClientId,
-                                    OpenIdConfigurationManager.ClientCredentialsClientSecret)
-                                    .RequestClientCredentialsAsync(scope);
-
-                // On failure the previously cached token stays unchanged; the reason shown is
-                // Error, or HttpErrorReason when Error is null.
-                if (response.IsError || response.IsHttpError)
-                    throw new PrideNexException($"Get Client Access Token failed. Reason: {response.Error ?? response.HttpErrorReason}");
-
-                // Expiry is counted from when the response is handled; ExpiresIn 3600 gives a
-                // token that expires one hour after this line runs.
-                clientAccessToken = new ClientAccessToken()
+                // A scope change forces a new fetch, so alternating calls with scopes "a", "b", "a"
+                // request three tokens. A null scope matches a cached null scope.
+                if (clientAccessToken == null || clientAccessToken.IsExpired || clientAccessToken.Scope != scope)
                 {
-                    AccessToken = response.AccessToken,
-                    ExpiresAt = DateTime.UtcNow.AddSeconds(response.ExpiresIn),
-                    Scope = scope
-                };
-            }
+                    var response = await new OAuth2Client(
+                                        new Uri(OpenIdConfigurationManager.TokenEndpoint),
+                                        OpenIdConfigurationManager.ClientCredentialsClientId,
+                                        OpenIdConfigurationManager.ClientCredentialsClientSecret)
+                                        .RequestClientCredentialsAsync(scope);
 
-            return clientAccessToken;
+                    // On failure the previously cached token stays unchanged; the reason shown is
+                    // Error, or HttpErrorReason when Error is null.
+                    if (response.IsError || response.IsHttpError)
+                        throw new PrideNexException($"Get Client Access Token failed. Reason: {response.Error ?? response.HttpErrorReason}");
+
+                    // Expiry is counted from when the response is handled; ExpiresIn 3600 gives a
+                    // token that expires one hour after this line runs.
+                    clientAccessToken = new ClientAccessToken()
+                    {
+                        AccessToken = response.AccessToken,
+                        ExpiresAt = DateTime.UtcNow.AddSeconds(response.ExpiresIn),
+                        Scope = scope
+                    };
+                }
+
+                return clientAccessToken;
+            }
+            finally
+            {
+                cacheLock.Release();
+            }
         }
 
         /// <summary>
@@ -73,29 +86,37 @@ namespace PrideNex.ClientApi
         /// <returns>A valid <see cref="ClientAccessToken"/></returns>
         public ClientAccessToken Token(string scope = null)
         {
-            if (clientAccessToken == null || clientAccessToken.IsExpired || clientAccessToken.Scope != scope)
+            cacheLock.Wait();
+            try
             {
-                var client = new OAuth2Client(
-                                    new Uri(OpenIdConfigurationManager.TokenEndpoint),
-                                    OpenIdConfigurationManager.ClientCredentialsClientId,
-                                    OpenIdConfigurationManager.ClientCredentialsClientSecret);
-
-                // Task.Run moves the request to the thread pool, so the blocking wait does not
-                // depend on the caller's synchronization context.
-                var response = Task.Run(() => client.RequestClientCredentialsAsync(scope)).GetAwaiter().GetResult();
-
-                if (response.IsError || response.IsHttpError)
-                    throw new PrideNexException($"Get Client Access Token failed. Reason: {response.Error ?? response.HttpErrorReason}");
-
-                clientAccessToken = new ClientAccessToken()
+                if (clientAccessToken == null || clientAccessToken.IsExpired || clientAccessToken.Scope != scope)
                 {
-                    AccessToken = response.AccessToken,
-                    ExpiresAt = DateTime.UtcNow.AddSeconds(response.ExpiresIn),
-                    Scope = scope
-                };
-            }
+                    var client = new OAuth2Client(
+                                        new Uri(OpenIdConfigurationManager.TokenEndpoint),
+                                        OpenIdConfigurationManager.ClientCredentialsClientId,
+                                        OpenIdConfigurationManager.ClientCredentialsClientSecret);
 
-            return clientAccessToken;
+                    // Task.Run moves the request to the thread pool, so the blocking wait does not
+                    // depend on the caller's synchronization context.
+                    var response = Task.Run(() => client.RequestClientCredentialsAsync(scope)).GetAwaiter().GetResult();
+
+                    if (response.IsError || response.IsHttpError)
+                        throw new PrideNexException($"Get Client Access Token failed. Reason: {response.Error ?? response.HttpErrorReason}");
+
+                    clientAccessToken = new ClientAccessToken()
+                    {
+                        AccessToken = response.AccessToken,
+                        ExpiresAt = DateTime.UtcNow.AddSeconds(response.ExpiresIn),
+                        Scope = scope
+                    };
+                }
+
+                return clientAccessToken;
+            }
+            finally
+            {
+                cacheLock.Release();
+            }
         }
     }
 }

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using PrideNex;
 using PrideNex.ClientApi;
+using PrideNex.Models;
 using PrideNexServer;
 using Xunit;
 
@@ -118,6 +121,29 @@ namespace BRASATEC.Tests
             Assert.True(other.IsExpired);
             Assert.NotSame(other, ClientAccessTokenSingleton.Instance.Token("b"));
             Assert.Equal(3, server.TokenRequests);
+
+            // Callers at the same time wait for one fetch, and each gets a token of its own scope.
+            var same = Together(Enumerable.Repeat("c", 8).ToArray());
+            Assert.Equal(4, server.TokenRequests);
+            Assert.All(same, t => Assert.Same(same[0], t));
+            var scopes = Enumerable.Range(0, 8).Select(i => "s" + i % 2).ToArray();
+            Assert.Equal(scopes, Together(scopes).Select(t => t.Scope));
+        }
+
+        /// <summary>
+        /// Asks for a token of each scope on threads of their own, Token and TokenAsync in turn, all
+        /// let go at once.
+        /// </summary>
+        private static ClientAccessToken[] Together(string[] scopes)
+        {
+            var start = new ManualResetEventSlim();
+            var calls = scopes.Select((scope, i) => Task.Factory.StartNew(() =>
+            {
+                start.Wait();
+                return i % 2 == 0 ? ClientAccessTokenSingleton.Instance.TokenAsync(scope).Result : ClientAccessTokenSingleton.Instance.Token(scope);
+            }, TaskCreationOptions.LongRunning)).ToArray();
+            start.Set();
+            return calls.Select(call => call.Result).ToArray();
         }
 
         [Fact]
