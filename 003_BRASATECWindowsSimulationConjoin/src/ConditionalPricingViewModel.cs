@@ -57,7 +57,7 @@ namespace BRASATEC.Windows.Simulation.Conjoint
         private ConditionalPricingViewModel()
         {
             this.AddConditionalPriceTableCommand = new BasicCommand(this.AddConditionalPriceTable, this.CanAddConditionalPriceTable);
-            this.RemovePricingTableCommand = new BasicCommand(this.RemovePricingTable);
+            this.RemovePricingTableCommand = new BasicCommand(this.RemovePricingTable, x => this.SelectedIndex != -1);
             this.CloseWindowSaveCommand = new BasicCommand(this.CloseWindowSave, this.CanCloseWindowSave);
             this.CloseWindowCancelCommand = new BasicCommand(this.CloseWindowCancel);
 
@@ -152,8 +152,8 @@ namespace BRASATEC.Windows.Simulation.Conjoint
         {
             if (this.SelectedIndex == -1)
             {
-                // The remove command has no CanExecute, so invoking it without a selection throws
-                // instead of doing nothing.
+                // The remove command cannot execute without a selection, so only a direct call
+                // gets here.
                 throw new System.Exception("No task selected to remove.");
             }
 
@@ -256,7 +256,6 @@ namespace BRASATEC.Windows.Simulation.Conjoint
                                         // itself, so a price of exactly "0" also drops the row.
                                         if (vr[membername].ToString() == "N/A" || vr[membername].ToString() == "0")
                                         {
-                                            numremoved++;
                                             rowsignored++;
                                             hasNa = true;
                                             break;
@@ -304,6 +303,7 @@ namespace BRASATEC.Windows.Simulation.Conjoint
                         }
 
                         numalreadyinspected += numlevels;
+                        numremoved += rowsignored;
                     }
                 }
             }

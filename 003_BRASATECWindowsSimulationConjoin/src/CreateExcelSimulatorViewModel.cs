@@ -66,9 +66,9 @@ namespace BRASATEC.Windows.Simulation.Conjoint
         {
             this.CreateCommand = new BasicCommand(this.Create, this.CanCreate);
             this.CancelCommand = new BasicCommand(this.CancelWindow);
-            // Starts as true, so closing the window without either command reads as success. Only
-            // Cancel sets it false.
-            this.Success = true;
+            // Starts as false, so closing the window without either command reads as a cancel. Only
+            // Create sets it true.
+            this.Success = false;
 
             this.projectvm = projectvm;
 

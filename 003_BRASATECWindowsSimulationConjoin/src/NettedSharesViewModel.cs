@@ -120,8 +120,8 @@ namespace BRASATEC.Windows.Simulation.Conjoint
         public BasicCommand RemoveNettedShareCommand { get; private set; }
         private void RemoveNettedShare(object parameter)
         {
-            // SelectedIndex is expected to be -1 when nothing is selected; any other out-of-range
-            // index fails inside RemoveAt.
+            // SelectedIndex is expected to be -1 when nothing is selected, and the command cannot
+            // execute then; any other out-of-range index fails inside RemoveAt.
             if (SelectedIndex == -1)
                 throw new Exception("No netted share selected to remove.");
 
@@ -170,7 +170,7 @@ namespace BRASATEC.Windows.Simulation.Conjoint
 
         /// <summary>
         /// Rebuilt on every read. Shares with the same label overwrite each other, so only the last
-        /// one is kept.
+        /// one is kept; ProcessErrors does not let such shares be saved.
         /// </summary>
         public SerializableDictionary<string, string[]> NettedShareVariables
         {
@@ -190,7 +190,7 @@ namespace BRASATEC.Windows.Simulation.Conjoint
         public NettedSharesViewModel(IEnumerable<string> labels, IDictionary<string, string[]> netshares, bool isreadonly)
         {
             AddNettedShareCommand = new BasicCommand(AddNettedShare, CanAddNettedShare);
-            RemoveNettedShareCommand = new BasicCommand(RemoveNettedShare);
+            RemoveNettedShareCommand = new BasicCommand(RemoveNettedShare, x => SelectedIndex != -1);
             CloseWindowSaveCommand = new BasicCommand(CloseWindowSave, CanCloseWindowSave);
             CloseWindowCancelCommand = new BasicCommand(CloseWindowCancel);
 
@@ -243,6 +243,13 @@ namespace BRASATEC.Windows.Simulation.Conjoint
                 canadd = false;
                 cansave = false;
                 ErrorText = "Netted shares cannot be used when products have the same label.";
+                return;
+            }
+
+            if (colNettedShares.Select(x => x.Label).Distinct().Count() != colNettedShares.Count)
+            {
+                cansave = false;
+                ErrorText = "Netted share labels must be unique.";
                 return;
             }
 

@@ -136,6 +136,9 @@ namespace BRASATEC.Tests
             Assert.Equal("N/A", first.ConditionalPriceRows[2]["Brand"]);
             Assert.Equal("0.000001", vm.PricingTables[1].ConditionalPriceRows[0]["Value"]);
             Assert.False(vm.IsDirty);
+            Assert.True(vm.RemovePricingTableCommand.CanExecute(null));
+            vm.SelectedIndex = -1;
+            Assert.False(vm.RemovePricingTableCommand.CanExecute(null));
 
             first.ConditionalPriceRows[0]["Value"] = "1.75";
             Assert.True(vm.IsDirty);
@@ -303,6 +306,12 @@ namespace BRASATEC.Tests
             Assert.Equal("A netted share must include at least two products.", error(twice));
             Assert.True(twice.AddNettedShareCommand.CanExecute(null));
             Assert.True(twice.IsDirty);
+            twice.NettedShareCollection[1].Label = "One";
+            Assert.Equal("Netted share labels must be unique.", error(twice));
+
+            Assert.True(twice.RemoveNettedShareCommand.CanExecute(null));
+            twice.SelectedIndex = -1;
+            Assert.False(twice.RemoveNettedShareCommand.CanExecute(null));
         }
 
         [Fact]
@@ -316,6 +325,8 @@ namespace BRASATEC.Tests
                 new DemographicVariable { Label = "Age", VariableType = VariableDataType.Integer },
             });
             var vm = new CreateExcelSimulatorViewModel(project);
+            // Closed without Create, the dialog reads as cancelled.
+            Assert.False(vm.Success);
             Assert.Equal("HB", vm.SelectedUtilityRun);
             vm.UtilityRuns[1].IsChecked = true;
             Assert.False(vm.UtilityRuns[0].IsChecked);
