@@ -562,9 +562,13 @@ namespace BRASATEC.Forms.Controls
                     // For example, a left-aligned box gives 3 + 12 + 3 = 18.
                     ptHeaderText.X = ptCheckBox.X + szCheckBox.Width + 3;
                     break;
+                case ContentAlignment.Center:
+                    // Center puts the text in the middle of the header.
+                    ptHeaderText.X = (Width - iTextWidth) / 2;
+                    break;
                 default:
-                    // Only Left and Right are handled, so Center throws on every layout,
-                    // invalidate and resize.
+                    // Values outside the enumeration throw on every layout, invalidate and
+                    // resize.
                     throw new Exception("Invalid header text alignment.");
             }
             

@@ -68,6 +68,12 @@ namespace BRASATEC.Forms.Controls
                 return;
             }
 
+            // An empty list is drawn with index -1; there is no entry to draw.
+            if ( e.Index < 0 )
+            {
+                return;
+            }
+
             string sItem    = Items[e.Index].ToString();
 
             bool bIsInvalid = DisabledItems.Contains(e.Index);

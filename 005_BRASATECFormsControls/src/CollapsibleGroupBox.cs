@@ -39,7 +39,7 @@ namespace BRASATEC.Forms.Controls
         private bool bDrawBox                     = true;
 
         /// <summary>
-        /// Recorded only through the Size declared here, and only while expanded.
+        /// Recorded through the Size declared here while expanded, and on collapsing.
         /// </summary>
         private Size sizeFull                     = Size.Empty;
 
@@ -89,8 +89,9 @@ namespace BRASATEC.Forms.Controls
                     }
                     else
                     {
-                        // Collapsing sets only Height, so the width is kept and the saved size
-                        // stays untouched.
+                        // Collapsing saves the current size, then sets only Height, so the width
+                        // is kept.
+                        sizeFull = base.Size;
                         Height = iCollapsedHeight;
                     }
 

@@ -160,7 +160,7 @@ namespace BRASATEC.Forms.Controls
 			// Variable indexes should be unique, since Single throws when more than one matches.
 			var query = from i in lstVarInfo where i.VariableIndex == iVarIdx select i;
 			if (query.Count() == 0)
-				SetSelectedVariable(-1);
+				return;
 
 			// find the right members
 			VarInfo Info = query.Single();
@@ -194,7 +194,7 @@ namespace BRASATEC.Forms.Controls
 		{
 			var query = from i in lstVarInfo where i.VariableIndex == iVarIdx select i;
 			if (query.Count() == 0)
-				SetSelectedVariable(-1);
+				return;
 
 			// find the right members
 			VarInfo Info = query.Single();
@@ -285,7 +285,7 @@ namespace BRASATEC.Forms.Controls
 
 			// if a data source is being used, access through the data source
 			if (!String.IsNullOrEmpty(DisplayMember))
-				strText = ((DataRowView)Items[e.Index])[DisplayMember].ToString();
+				strText = GetItemText(Items[e.Index]);
 			else
 				strText = Items[e.Index].ToString();
 

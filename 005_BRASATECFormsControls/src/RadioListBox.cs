@@ -149,9 +149,9 @@ namespace BRASATEC.Forms.Controls
 			string txt = this.Items[e.Index].ToString();
 			if (!String.IsNullOrEmpty(this.DisplayMember))
 			{
-				// With a DisplayMember set, items are assumed to be DataRowView; any other item
-				// type throws the cast exception here.
-				txt = ((DataRowView)this.Items[e.Index])[this.DisplayMember].ToString();
+				// With a DisplayMember set, the item's member of that name is shown, whatever the
+				// item type.
+				txt = this.GetItemText(this.Items[e.Index]);
 			}
 			e.Graphics.DrawString(txt, e.Font, txtColor, rect1, oAlign);
 

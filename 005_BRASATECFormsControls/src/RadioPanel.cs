@@ -576,9 +576,14 @@ namespace BRASATEC.Forms.Controls
 					this.ptHeaderText.X = this.ptRadio.X + this.szRadio.Width + 3;
 					break;
 
+				case ContentAlignment.Center:
+					// Center puts the text in the middle of the header.
+					this.ptHeaderText.X = (this.Width - this.iTextWidth) / 2;
+					break;
+
 				default:
-					// Center and other values are valid for ButtonAlignment but throw here; this
-					// runs from the constructor, layout, size and invalidate handlers.
+					// Values outside the enumeration throw here; this runs from the constructor,
+					// layout, size and invalidate handlers.
 					throw new Exception("Invalid header text alignment.");
 			}
 

@@ -62,6 +62,10 @@ namespace BRASATEC.Tests
                 Assert.False(second.Checked);
                 Assert.True(kept.Enabled);
                 Assert.False(off.Enabled);
+
+                // A centred header text is laid out and painted like the others.
+                second.HeaderTextAlignment = System.Windows.Forms.VisualStyles.ContentAlignment.Center;
+                second.Refresh();
             }
         }
 
@@ -81,6 +85,9 @@ namespace BRASATEC.Tests
                 Assert.True(panel.Checked);
                 Assert.True(child.Enabled);
                 Assert.Equal(1, changes);
+
+                panel.HeaderTextAlignment = System.Windows.Forms.VisualStyles.ContentAlignment.Center;
+                panel.Refresh();
             }
         }
 
@@ -126,6 +133,12 @@ namespace BRASATEC.Tests
                 Assert.Equal(new Size(300, 150), box.Size);
                 Assert.True(child.Visible);
                 Assert.Equal(new[] { true, false }, events);
+
+                // A height set by other means than Size comes back too.
+                box.Height = 180;
+                box.IsCollapsed = true;
+                box.IsCollapsed = false;
+                Assert.Equal(new Size(300, 180), box.Size);
             }
         }
 
@@ -157,6 +170,13 @@ namespace BRASATEC.Tests
                 list.SetItemChecked(1, true);
                 Assert.True(list.GetItemChecked(0));
                 Assert.False(list.GetItemChecked(1));
+
+                // An empty list is drawn with index -1.
+                list.Items.Clear();
+                using (var bitmap = new Bitmap(10, 10))
+                using (var graphics = Graphics.FromImage(bitmap))
+                    typeof(BRASATEC.Forms.Controls.CheckedListBox).GetMethod("OnDrawItem", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(list, new object[] { new DrawItemEventArgs(graphics, list.Font, new Rectangle(0, 0, 10, 10), -1, DrawItemState.None) });
             }
         }
 
@@ -193,6 +213,13 @@ namespace BRASATEC.Tests
                 list.SetSelectedVariable(9, false, true);
                 list.GetSelectedVariable(ref var, ref cats);
                 Assert.Equal(new[] { false, true, true }, cats);
+
+                // A variable that was never added changes nothing.
+                list.SetSelectedVariable(5, true);
+                list.SetSelectedVariable(5, false, false);
+                list.GetSelectedVariable(ref var, ref cats);
+                Assert.Equal(9, var);
+                Assert.Equal(new[] { false, true, true }, cats);
             }
         }
 
@@ -210,6 +237,13 @@ namespace BRASATEC.Tests
                 Press(list, 2, item.Top + 2);
                 Assert.Equal(1, list.SelectedIndex);
                 Assert.Equal(1, raised);
+
+                // Items of any type show their DisplayMember.
+                list.Items.Clear();
+                list.DisplayMember = "Name";
+                list.Items.Add(new { Name = "named" });
+                using (var bitmap = new Bitmap(list.Width, list.Height))
+                    list.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
             }
         }
 
