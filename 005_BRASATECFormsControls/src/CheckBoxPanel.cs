@@ -386,7 +386,10 @@ namespace BRASATEC.Forms.Controls
             Graphics g = e.Graphics;
 
             // paint panel background
-            g.FillRectangle(new SolidBrush(BackColor), ClientRectangle);
+            using ( SolidBrush backBrush = new SolidBrush(BackColor) )
+            {
+                g.FillRectangle(backBrush, ClientRectangle);
+            }
 
             if (PaintHeader)
             {
@@ -394,10 +397,12 @@ namespace BRASATEC.Forms.Controls
                 Rectangle paintRect = new Rectangle (0, 0, ClientRectangle.Width, iHeaderHeight);
                 // In vertical mode the first colour is at the top, so HeaderEndColor sits at the
                 // top and HeaderStartColor at the bottom.
-                LinearGradientBrush backBrush = new LinearGradientBrush(paintRect, 
-                                                                        HeaderEndColor, HeaderStartColor, 
-                                                                        LinearGradientMode.Vertical);
-                g.FillRectangle(backBrush, paintRect);
+                using ( LinearGradientBrush backBrush = new LinearGradientBrush(paintRect, 
+                                                                                HeaderEndColor, HeaderStartColor, 
+                                                                                LinearGradientMode.Vertical) )
+                {
+                    g.FillRectangle(backBrush, paintRect);
+                }
             }
 
             // paint checkbox
@@ -415,19 +420,18 @@ namespace BRASATEC.Forms.Controls
             CheckBoxRenderer.DrawCheckBox(g, ptCheckBox, state);
 
             // paint header text
-            if (HeaderTextAlignment == ContentAlignment.Left)
+            using ( SolidBrush textBrush = new SolidBrush(Enabled ? ForeColor : SystemColors.InactiveCaptionText) )
             {
-                // With Left alignment ptHeaderText.X is the right edge of the caption, so the text
-                // is drawn ending there.
-                g.DrawString(Text, Font,
-                             new SolidBrush(Enabled ? ForeColor : SystemColors.InactiveCaptionText),
-                             ptHeaderText.X - iTextWidth, 3);
-            }
-            else
-            {
-                g.DrawString(Text, Font,
-                             new SolidBrush(Enabled ? ForeColor : SystemColors.InactiveCaptionText),
-                             ptHeaderText.X, 3);
+                if (HeaderTextAlignment == ContentAlignment.Left)
+                {
+                    // With Left alignment ptHeaderText.X is the right edge of the caption, so the
+                    // text is drawn ending there.
+                    g.DrawString(Text, Font, textBrush, ptHeaderText.X - iTextWidth, 3);
+                }
+                else
+                {
+                    g.DrawString(Text, Font, textBrush, ptHeaderText.X, 3);
+                }
             }
 
             // paint close glyph

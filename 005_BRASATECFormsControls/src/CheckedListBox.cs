@@ -96,7 +96,10 @@ namespace BRASATEC.Forms.Controls
             }
 
 
-            e.Graphics.FillRectangle(new SolidBrush(BackColor), e.Bounds);
+            using ( SolidBrush backBrush = new SolidBrush(BackColor) )
+            {
+                e.Graphics.FillRectangle(backBrush, e.Bounds);
+            }
 
             CheckBoxState state = (bChecked ? CheckBoxState.CheckedNormal : CheckBoxState.UncheckedNormal);
 

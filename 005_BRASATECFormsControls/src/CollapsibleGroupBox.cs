@@ -167,10 +167,16 @@ namespace BRASATEC.Forms.Controls
             int iTextWidth = Math.Max(1, Convert.ToInt32(g.MeasureString(Text, Font).Width));
 
             // create background around text to overlap groupbox
-            g.FillRectangle(new SolidBrush(BackColor), iTextX, textBoxRect.Y, iTextWidth + 1, 2);
+            using ( SolidBrush backBrush = new SolidBrush(BackColor) )
+            {
+                g.FillRectangle(backBrush, iTextX, textBoxRect.Y, iTextWidth + 1, 2);
+            }
 
             // draw text
-            g.DrawString(Text, Font, new SolidBrush(ForeColor), iTextX, 0);
+            using ( SolidBrush textBrush = new SolidBrush(ForeColor) )
+            {
+                g.DrawString(Text, Font, textBrush, iTextX, 0);
+            }
 
 
             if ( IsCollapsed )

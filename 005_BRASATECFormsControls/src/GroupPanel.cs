@@ -31,8 +31,9 @@ namespace BRASATEC.Forms.Controls
 			Padding = new Padding(0, 7, 0, 0);
 			BackColor = SystemColors.Window;
 			// Glyph rectangles must exist before the first paint or mouse event. After this they
-			// are recomputed only in OnSizeChanged.
+			// are recomputed in OnSizeChanged and when ShowClose changes.
 			PositionGlyphs();
+			tip.Active = false;
 		}
 		#endregion
 
@@ -73,6 +74,7 @@ namespace BRASATEC.Forms.Controls
 				if (bShowClose != value)
 				{
 					bShowClose = value;
+					PositionGlyphs();
 					Invalidate();
 				}
 			}
@@ -235,23 +237,27 @@ namespace BRASATEC.Forms.Controls
 			Graphics g = e.Graphics;
 
 			// first fill entire thing with the background color
-			g.FillRectangle(new SolidBrush(BackColor), ClientRectangle);
+			using (SolidBrush brush = new SolidBrush(BackColor))
+				g.FillRectangle(brush, ClientRectangle);
 
 			// Draw top
 			Rectangle rectTop100 = new Rectangle(0, 0, ClientRectangle.Width, iHeaderHeight);
 			// Vertical mode puts the first colour at the top, so EndColor is at the top edge and
 			// StartColor at the bottom.
-			g.FillRectangle(new LinearGradientBrush(rectTop100,
+			using (LinearGradientBrush brush = new LinearGradientBrush(rectTop100,
 				colorGradientEnd, colorGradientStart,
-				LinearGradientMode.Vertical), rectTop100);
+				LinearGradientMode.Vertical))
+				g.FillRectangle(brush, rectTop100);
 			
 			// write label
 
-			StringFormat sf = new StringFormat(StringFormatFlags.NoWrap);
-			sf.LineAlignment = StringAlignment.Center;
-			sf.Trimming = StringTrimming.EllipsisCharacter;
-			g.DrawString( Text, Font, SystemBrushes.ControlText, 
-				new RectangleF( 5, 0, ClientRectangle.Width - 5, 20 ), sf);
+			using (StringFormat sf = new StringFormat(StringFormatFlags.NoWrap))
+			{
+				sf.LineAlignment = StringAlignment.Center;
+				sf.Trimming = StringTrimming.EllipsisCharacter;
+				g.DrawString( Text, Font, SystemBrushes.ControlText, 
+					new RectangleF( 5, 0, ClientRectangle.Width - 5, 20 ), sf);
+			}
 
 			// if the close button is enabled, draw it
             if (ShowClose)
@@ -378,8 +384,7 @@ namespace BRASATEC.Forms.Controls
 				rectCloseBounds.Offset(SystemInformation.VerticalScrollBarWidth, 0); // if the parent is a visible scrolling control, move the rect one more SB width over
 
 			// Help sits 24 pixels left of the close button, or takes its place when the close
-			// button is off. This uses the ShowClose value from the last call only, since the
-			// ShowClose setter does not reposition.
+			// button is off. The ShowClose setter repositions too.
 			rectHelpBounds = rectCloseBounds;
 			if (bShowClose)
 				rectHelpBounds.Offset(-24, 0);		

@@ -256,7 +256,8 @@ namespace BRASATEC.Forms.Controls
 			if (e.Index < 0 || e.Index > Items.Count - 1)
 			{
 				// Index -1 occurs for an empty list, so the whole client area is cleared.
-				e.Graphics.FillRectangle(new SolidBrush(this.BackColor), this.ClientRectangle);
+				using (SolidBrush brushBack = new SolidBrush(this.BackColor))
+					e.Graphics.FillRectangle(brushBack, this.ClientRectangle);
 				return;
 			}
 
@@ -267,7 +268,8 @@ namespace BRASATEC.Forms.Controls
 			if (e.Index == Items.Count - 1)
 				rectItem.Height = this.ClientRectangle.Top + this.ClientRectangle.Height - e.Bounds.Top; 
 
-			e.Graphics.FillRectangle(new SolidBrush(this.BackColor), rectItem);
+			using (SolidBrush brushBack = new SolidBrush(this.BackColor))
+				e.Graphics.FillRectangle(brushBack, rectItem);
 
 			// draw highlight if needed
 			bool bIsSel = (e.State & DrawItemState.Selected) == DrawItemState.Selected;

@@ -95,7 +95,8 @@ namespace BRASATEC.Forms.Controls
 			// stray index still clears stale pixels.
 			if (e.Index < 0 || e.Index >= this.Items.Count)
 			{
-				e.Graphics.FillRectangle(new SolidBrush(this.BackColor), this.ClientRectangle);
+				using (SolidBrush backBrush = new SolidBrush(this.BackColor))
+					e.Graphics.FillRectangle(backBrush, this.ClientRectangle);
 				return;
             }
 
@@ -107,7 +108,8 @@ namespace BRASATEC.Forms.Controls
 				// drawing.
 				clip.Height = (ClientRectangle.Top + ClientRectangle.Height) - e.Bounds.Top;
 			}
-			e.Graphics.FillRectangle(new SolidBrush(this.BackColor), clip);
+			using (SolidBrush backBrush = new SolidBrush(this.BackColor))
+				e.Graphics.FillRectangle(backBrush, clip);
 
 			bool isItemSelected = ((e.State & DrawItemState.Selected) == DrawItemState.Selected);
 			bool isItemChecked = ((e.Index >= 0) && (e.Index == this.iCheckedIndex));
@@ -130,7 +132,8 @@ namespace BRASATEC.Forms.Controls
 			// it is only set once an item has been drawn.
 			this.iGlyphMargin = e.Bounds.X + 2 + bulletBounds.Width;
 
-			Brush txtColor = new SolidBrush(this.ForeColor);
+			SolidBrush foreBrush = new SolidBrush(this.ForeColor);
+			Brush txtColor = foreBrush;
 			if (isItemSelected)
 			{
 				txtColor = SystemBrushes.HighlightText;
@@ -154,6 +157,7 @@ namespace BRASATEC.Forms.Controls
 				txt = this.GetItemText(this.Items[e.Index]);
 			}
 			e.Graphics.DrawString(txt, e.Font, txtColor, rect1, oAlign);
+			foreBrush.Dispose();
 
 			e.DrawFocusRectangle();
 		}

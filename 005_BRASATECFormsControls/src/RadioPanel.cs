@@ -422,14 +422,19 @@ namespace BRASATEC.Forms.Controls
 			base.OnPaint(e);
 			Graphics g = e.Graphics;
 			// Need to paint our background inself since this control cannot be transparent.
-			g.FillRectangle(new SolidBrush(this.BackColor), this.ClientRectangle);
+			using (SolidBrush brBack = new SolidBrush(this.BackColor))
+			{
+				g.FillRectangle(brBack, this.ClientRectangle);
+			}
 
 			if (this.PaintHeader)
 			{
 				// Paint gradient fill for header.
 				Rectangle headerRect = new Rectangle(0, 0, this.ClientRectangle.Width, iHeaderHeight);
-				LinearGradientBrush brShape = new LinearGradientBrush(headerRect, this.HeaderEndColor, this.HeaderStartColor, LinearGradientMode.Vertical);
-				g.FillRectangle(brShape, headerRect);
+				using (LinearGradientBrush brShape = new LinearGradientBrush(headerRect, this.HeaderEndColor, this.HeaderStartColor, LinearGradientMode.Vertical))
+				{
+					g.FillRectangle(brShape, headerRect);
+				}
 			}
 
 			// Radio Button
@@ -445,15 +450,18 @@ namespace BRASATEC.Forms.Controls
 			RadioButtonRenderer.DrawRadioButton(g, this.ptRadio, btnState);
 
 			// Draw our string.
-			if (this.HeaderTextAlignment == ContentAlignment.Left)
+			using (SolidBrush brText = new SolidBrush((this.Enabled) ? this.ForeColor : SystemColors.InactiveCaptionText))
 			{
-				// With Left alignment, ptHeaderText.X is the right edge of the text, so the text
-				// is drawn iTextWidth pixels to its left.
-				g.DrawString(this.Text, this.Font, new SolidBrush((this.Enabled) ? this.ForeColor : SystemColors.InactiveCaptionText), this.ptHeaderText.X - this.iTextWidth, 3);
-			}
-			else
-			{
-				g.DrawString(this.Text, this.Font, new SolidBrush((this.Enabled) ? this.ForeColor : SystemColors.InactiveCaptionText), this.ptHeaderText.X, 3);
+				if (this.HeaderTextAlignment == ContentAlignment.Left)
+				{
+					// With Left alignment, ptHeaderText.X is the right edge of the text, so the
+					// text is drawn iTextWidth pixels to its left.
+					g.DrawString(this.Text, this.Font, brText, this.ptHeaderText.X - this.iTextWidth, 3);
+				}
+				else
+				{
+					g.DrawString(this.Text, this.Font, brText, this.ptHeaderText.X, 3);
+				}
 			}
 
 			// Draw collapse/expand glyph.

@@ -89,18 +89,20 @@ namespace BRASATEC.Forms.Controls
 				Rectangle clipRect = this.ClientRectangle;
 				clipRect.Width -= 1;
 				clipRect.Height -= 1;
-				e.Graphics.DrawRectangle(new Pen(Color.FromArgb(50, SystemColors.Highlight)), clipRect);
+				using (Pen pen = new Pen(Color.FromArgb(50, SystemColors.Highlight)))
+					e.Graphics.DrawRectangle(pen, clipRect);
 			}
 
 			ColorMatrix mat = new ColorMatrix();
 			// Matrix33 scales alpha, so the icon is drawn at 15% opacity normally and 50% on
 			// hover.
 			mat.Matrix33 = (this.bMouseOver) ? 0.5f : 0.15f;
-			ImageAttributes attr = new ImageAttributes();
-			attr.SetColorMatrix(mat, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-
-			Bitmap img = Properties.Resources.RestoreDefault.ToBitmap();
-			e.Graphics.DrawImage(img, new Rectangle(0, 0, img.Width, img.Height), 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, attr);
+			using (ImageAttributes attr = new ImageAttributes())
+			using (Bitmap img = Properties.Resources.RestoreDefault.ToBitmap())
+			{
+				attr.SetColorMatrix(mat, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+				e.Graphics.DrawImage(img, new Rectangle(0, 0, img.Width, img.Height), 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, attr);
+			}
 		 }
 
 		protected override void OnMouseMove(MouseEventArgs e)
