@@ -430,21 +430,25 @@ namespace BRASATEC.Forms.Controls
 
 		private void tsbtAddInteraction_Click(object sender, EventArgs e)
 		{
-			InteractionForm frm = new InteractionForm();
-			// Index −1 opens the form for a new interaction. The list reloads only on OK.
-			frm.Initialize(this.AttributeModel, -1);
-			if (frm.ShowDialog(this) == DialogResult.OK)
-				LoadInteractionInformation();
+			using (InteractionForm frm = new InteractionForm())
+			{
+				// Index −1 opens the form for a new interaction. The list reloads only on OK.
+				frm.Initialize(this.AttributeModel, -1);
+				if (frm.ShowDialog(this) == DialogResult.OK)
+					LoadInteractionInformation();
+			}
 		}
 
 		private void tsbtEditInteraction_Click(object sender, EventArgs e)
 		{
 			if (this.lvInteractions.SelectedIndices.Count == 1)
 			{
-				InteractionForm frm = new InteractionForm();
-				frm.Initialize(this.AttributeModel, this.lvInteractions.SelectedIndices[0]);
-				if (frm.ShowDialog(this) == DialogResult.OK)
-					LoadInteractionInformation();
+				using (InteractionForm frm = new InteractionForm())
+				{
+					frm.Initialize(this.AttributeModel, this.lvInteractions.SelectedIndices[0]);
+					if (frm.ShowDialog(this) == DialogResult.OK)
+						LoadInteractionInformation();
+				}
 			}
 		}
 
