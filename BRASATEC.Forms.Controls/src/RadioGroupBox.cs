@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.ComponentModel;
-using System.Drawing;
 
 namespace BRASATEC.Forms.Controls
 {
@@ -10,63 +9,109 @@ namespace BRASATEC.Forms.Controls
 	/// </summary>
 	public partial class RadioGroupBox : UserControl, IContainerControl
 	{
-		#region Designer Variables
-		private System.ComponentModel.IContainer components = null;
-		private GroupBox groupBox;
-		private RadioButton rdSelected;
-		private System.Windows.Forms.ToolTip toolTip1;
+		private Control ctrlActive = null;
+		#region Properties
+		/// <summary>
+		/// Gets or sets the group box title.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Always), Browsable(true)
+		, DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)
+		, Bindable(true)]
+		public override string Text 
+		{ 
+			get 
+			{ 
+				return rdSelected.Text; 
+			} 
+			set 
+			{ 
+				rdSelected.Text = value; 
+			} 
+		}
+
+
+		/// <summary>
+		/// Gets or sets a flag indicating whether it has been checked.
+		/// </summary>
+		[DefaultValue(false)]
+		public bool Checked 
+		{ 
+			get 
+			{ 
+				return rdSelected.Checked; 
+			} 
+			set 
+			{
+				if (rdSelected.Checked != value)
+					rdSelected.Checked = value; 
+			} 
+		}
 		#endregion
 
-		#region Component Designer generated code
-		protected override void Dispose( bool disposing )
+		#region Constructors
+		/// <summary>
+		/// Creates a radio groupbox and sets up the initial appearance.
+		/// </summary>
+		public RadioGroupBox()
 		{
-			// Only the components container, holding the tool tip, is disposed here. Child
-			// controls are disposed by base.Dispose.
-			if( disposing && components != null )
-				components.Dispose();
-			base.Dispose( disposing );
+			InitializeComponent();
 		}
-		private void InitializeComponent()
+		#endregion
+
+		#region Event Handlers
+		private void rdSelected_CheckedChanged(object sender, System.EventArgs e)
 		{
-			this.components = new System.ComponentModel.Container();
-			this.groupBox = new System.Windows.Forms.GroupBox();
-			this.rdSelected = new System.Windows.Forms.RadioButton();
-			this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
-			this.SuspendLayout();
-			// 
-			// groupBox
-			// 
-			this.groupBox.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.groupBox.Location = new System.Drawing.Point(0, 0);
-			this.groupBox.Name = "groupBox";
-			this.groupBox.Size = new System.Drawing.Size(300, 200);
-			this.groupBox.TabIndex = 1;
-			this.groupBox.TabStop = false;
-			this.groupBox.Text = "     ";
-			// 
-			// rdSelected
-			// 
-			this.rdSelected.AutoSize = true;
-			this.rdSelected.Location = new System.Drawing.Point(12, -1);
-			this.rdSelected.Name = "rdSelected";
-			this.rdSelected.Size = new System.Drawing.Size(106, 17);
-			this.rdSelected.TabIndex = 0;
-			this.rdSelected.TabStop = true;
-			this.rdSelected.Text = "Radio Group Box";
-			this.rdSelected.UseVisualStyleBackColor = true;
-			this.rdSelected.CheckedChanged += new System.EventHandler(this.rdSelected_CheckedChanged);
-			// 
-			// RadioGroupBox
-			// 
-			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
-			this.Controls.Add(this.rdSelected);
-			this.Controls.Add(this.groupBox);
-			this.Name = "RadioGroupBox";
-			this.Size = new System.Drawing.Size(300, 200);
-			this.ResumeLayout(false);
-			this.PerformLayout();
+			// if it's being checked, uncheck all of the other radio buttons in the parent
+			if (rdSelected.Checked)
+			{
+				Control parent = this.Parent;
+				if (parent != null)
+				{
+					Control.ControlCollection col = parent.Controls;
+					for (int i = 0; i < col.Count; i++)
+					{
+						// make sure it's a radiobox
+						if (col[i] != this && col[i] is RadioGroupBox)
+						{
+							RadioGroupBox box = (RadioGroupBox)col[i];
+							if (box.Checked)
+								TypeDescriptor.GetProperties(this)["Checked"].SetValue(box, false);
+						}
+					}
+				}
+			}
 		}
+		#endregion
+
+		#region IContainerControl Members
+
+		public bool ActivateControl(System.Windows.Forms.Control active)
+		{
+			if(this.Controls.Contains(active ))
+			{
+				active.Select();
+				this.ScrollControlIntoView( active );
+				ctrlActive = active;
+				return true;
+			}
+			else
+				return false;
+
+		}
+
+		public System.Windows.Forms.Control ActiveControl
+		{
+			get
+			{
+				return ctrlActive;
+			}
+			set
+			{
+				if(this.Controls.Contains(value))
+					ctrlActive = value;
+			}
+		}
+
 		#endregion
 	}
 }
