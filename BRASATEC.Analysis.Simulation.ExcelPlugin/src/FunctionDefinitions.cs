@@ -32,8 +32,6 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
         [ExcelDna.Integration.ExcelFunction(Description = "Runs Randomized First Choice on the specified product sums")]
         static public object RFC(string id, double[,] cells, double[,] options, double[,] codedoptions, double[,] includes, object[,] attmodel, bool noneoption, int respcount)
         {
-            bool IRETURN = true;
-
             try
             {
                 // The product sums must be a single worksheet row; each column is one product.
@@ -53,25 +51,25 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
                 if (currentmask == null || !mask.CompareTo(currentmask))
                 {
                     currentmask = mask.Copy();
-                    recalc |= IRETURN;
+                    recalc = true;
                 }
 
                 if (respcount != currentrespcount)
                 {
                     currentrespcount = respcount;
-                    recalc |= IRETURN;
+                    recalc = true;
                 }
 
                 if (currentattmodel == null || !attmodel.CompareTo(currentattmodel))
                 {
                     currentattmodel = attmodel.Copy();
-                    recalc |= IRETURN;
+                    recalc = true;
                 }
 
                 if (currentcodedoptions == null || !codedoptions.CompareTo(currentcodedoptions))
                 {
                     currentcodedoptions = codedoptions.Copy();
-                    recalc |= IRETURN;
+                    recalc = true;
                 }
 
                 if (recalc)
@@ -149,7 +147,7 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
         /// </summary>
         static private AttributeModel FromCells(object[,] cells)
         {
-            AttributeModel workingel = new AttributeModel();
+            AttributeModel workingattmodel = new AttributeModel();
 
             int attcount = Convert.ToInt32(cells[0, 0]);
             int[] levcounts = new int[attcount];
@@ -164,20 +162,20 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
                 bool price = Convert.ToBoolean(cells[cellidx, 4]);
                 string attname = Convert.ToString(cells[cellidx, 5]);
 
-                workingel.AddAttribute(attname, numeric ? VariableDataType.Numeric : VariableDataType.Character, codingMethod, AttributeRankOrder.NotRank, price);
+                workingattmodel.AddAttribute(attname, numeric ? VariableDataType.Numeric : VariableDataType.Character, codingMethod, AttributeRankOrder.NotRank, price);
                 cellidx++;
             }
 
             // Level rows follow all attribute rows, so levels must be added in a second pass once
             // every attribute exists.
             for (int i = 0; i < attcount; i++)
-                if (workingel.GetAttributeCodingMethod(i) == AttributeCodingMethod.Categorical)
+                if (workingattmodel.GetAttributeCodingMethod(i) == AttributeCodingMethod.Categorical)
                     for (int j = 0; j < levcounts[i]; j++)
                     {
                         string levname = Convert.ToString(cells[cellidx, 2]);
                         double levval = Convert.ToDouble(cells[cellidx, 3]);
 
-                        workingel.AddAttributeLevel(i, levname, levval);
+                        workingattmodel.AddAttributeLevel(i, levname, levval);
                         cellidx++;
                     }
 
@@ -185,11 +183,11 @@ namespace BRASATEC.Analysis.Simulation.ExcelPlugin
 
             for (int i = 0; i < numberofinteractions; i++)
             {
-                workingel.AddInteraction(Convert.ToInt32(cells[cellidx, 0]), Convert.ToInt32(cells[cellidx, 1]));
+                workingattmodel.AddInteraction(Convert.ToInt32(cells[cellidx, 0]), Convert.ToInt32(cells[cellidx, 1]));
                 cellidx++;
             }
 
-            return workingel;
+            return workingattmodel;
         }
 
         /// <summary>
