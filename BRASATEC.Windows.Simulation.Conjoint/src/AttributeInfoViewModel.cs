@@ -387,12 +387,12 @@ namespace BRASATEC.Windows.Simulation.Conjoint
 
         /// <summary>
         /// Returns true for strictly increasing or strictly decreasing sequences. Equal neighbours
-        /// fail both passes; for example, 1,3,2 fails both. The variable names are reversed: the
-        /// first pass tests increasing order. An empty or single-value sequence returns true.
+        /// fail both passes; for example, 1,3,2 fails both. The first pass tests increasing order.
+        /// An empty or single-value sequence returns true.
         /// </summary>
         bool ValuesDescendingOrAscending(IEnumerable<string> values)
         {
-            bool isDescSoFar = true;
+            bool isAscSoFar = true;
             double desiredMinValue = Double.MinValue;
             foreach (var val in values)
             {
@@ -403,14 +403,14 @@ namespace BRASATEC.Windows.Simulation.Conjoint
                 }
                 else
                 {
-                    isDescSoFar = false;
+                    isAscSoFar = false;
                     break;
                 }
             }
-            if (isDescSoFar) 
+            if (isAscSoFar) 
                 return true;
 
-            bool isAscSoFar = true;
+            bool isDescSoFar = true;
             double desiredMaxValue = Double.MaxValue;
             foreach (var val in values)
             {
@@ -421,11 +421,11 @@ namespace BRASATEC.Windows.Simulation.Conjoint
                 }
                 else
                 {
-                    isAscSoFar = false;
+                    isDescSoFar = false;
                     break;
                 }
             }
-            return isAscSoFar;
+            return isDescSoFar;
         }
 
         private bool isdirty;
