@@ -100,11 +100,10 @@ namespace BRASATEC.Data
 
     public void SetDirty()
     {
-      bool bIsDirty = true;
-      this.bIsDirty |= bIsDirty;
+      bIsDirty = true;
       if (eventDirtyChanged != null)
       {
-        eventDirtyChanged(this, this.bIsDirty ? DirtyEventArgs.Dirty : DirtyEventArgs.NotDirty);
+        eventDirtyChanged(this, bIsDirty ? DirtyEventArgs.Dirty : DirtyEventArgs.NotDirty);
       }
     }
 
