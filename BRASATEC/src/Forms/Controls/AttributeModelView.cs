@@ -20,15 +20,15 @@ namespace BRASATEC.Forms.Controls
 		[DefaultValue("true")]
 		public bool ShowCodingMethods
 		{
-			get { return this.gridAttributes.Columns[1].Visible; }
-			set { this.gridAttributes.Columns[1].Visible = value; }
+			get { return this.colCoding.Visible; }
+			set { this.colCoding.Visible = value; }
 		}
 
 		[DefaultValue("true")]
 		public bool ShowRankOrders
 		{
-			get { return this.gridAttributes.Columns[2].Visible; }
-			set { this.gridAttributes.Columns[2].Visible = value; }
+			get { return this.colOrder.Visible; }
+			set { this.colOrder.Visible = value; }
 		}
 
 		[DefaultValue("true")]
@@ -98,14 +98,14 @@ namespace BRASATEC.Forms.Controls
 				this.AttributeModel = modelinfo;
 			// Row positions are captured before the reload clears the grids. They are restored
 			// only if still in range, since the attribute or level count may have shrunk.
-			int iR = this.gridAttributes.CurrentCellAddress.Y;
-			int iR2 = this.gridLevels.CurrentCellAddress.Y;
+			int iAttRow = this.gridAttributes.CurrentCellAddress.Y;
+			int iLevRow = this.gridLevels.CurrentCellAddress.Y;
 			LoadAttributeInformation();
 			LoadInteractionInformation();
-			if (iR >= 0 && iR < this.gridAttributes.RowCount)
-				this.gridAttributes[0, iR].Selected = true;
-			if (iR2 >= 0 && iR2 < this.gridLevels.RowCount)
-				this.gridLevels[0, iR2].Selected = true;
+			if (iAttRow >= 0 && iAttRow < this.gridAttributes.RowCount)
+				this.gridAttributes[colAttLabel.Index, iAttRow].Selected = true;
+			if (iLevRow >= 0 && iLevRow < this.gridLevels.RowCount)
+				this.gridLevels[colLevLabel.Index, iLevRow].Selected = true;
 		}
 
 		private void LoadAttributeInformation()
@@ -113,20 +113,18 @@ namespace BRASATEC.Forms.Controls
 			// The flag must be raised before Rows.Clear and the cell writes below, so
 			// CellValueChanged does not push the loaded values back into the model.
 			this.bLoading = true;
-			DataGridViewComboBoxColumn colCoding = this.gridAttributes.Columns[1] as DataGridViewComboBoxColumn;
-			DataGridViewComboBoxHelper<AttributeCodingMethod>.CreateHelpers(ref colCoding, this.AttributeModel.AvailableCodingMethods);
-			DataGridViewComboBoxColumn colOrder = this.gridAttributes.Columns[2] as DataGridViewComboBoxColumn;
+			DataGridViewComboBoxHelper<AttributeCodingMethod>.CreateHelpers(ref this.colCoding, this.AttributeModel.AvailableCodingMethods);
 			// Rank order offers every enum value, while coding offers only the methods the model
 			// makes available.
-			DataGridViewComboBoxHelper<AttributeRankOrder>.CreateHelpers(ref colOrder, EnumerationExtensions.GetValues<AttributeRankOrder>());
+			DataGridViewComboBoxHelper<AttributeRankOrder>.CreateHelpers(ref this.colOrder, EnumerationExtensions.GetValues<AttributeRankOrder>());
 			this.gridAttributes.Rows.Clear();
 			int iAttributes = this.AttributeModel.AttributeCount;
 			this.gridAttributes.RowCount = iAttributes;
 			for (int iA = 0; iA < iAttributes; iA++)
 			{
-				this.gridAttributes[0, iA].Value = this.AttributeModel.GetAttributeLabel(iA);
-				this.gridAttributes[1, iA].Value = this.AttributeModel.GetAttributeCodingMethod(iA);
-				this.gridAttributes[2, iA].Value = this.AttributeModel.GetAttributeRankOrder(iA);
+				this.gridAttributes[colAttLabel.Index, iA].Value = this.AttributeModel.GetAttributeLabel(iA);
+				this.gridAttributes[colCoding.Index, iA].Value = this.AttributeModel.GetAttributeCodingMethod(iA);
+				this.gridAttributes[colOrder.Index, iA].Value = this.AttributeModel.GetAttributeRankOrder(iA);
 			}
 			this.bLoading = false;
 			// Called directly so the level grid follows whichever attribute row is current after
@@ -145,7 +143,7 @@ namespace BRASATEC.Forms.Controls
 			{
 				// The value column is shown only for Linear, and an Excluded attribute hides the
 				// whole level grid.
-				this.gridLevels.Columns[1].Visible = (cm == AttributeCodingMethod.Linear);
+				this.colValue.Visible = (cm == AttributeCodingMethod.Linear);
 				this.gridLevels.Visible = (cm != AttributeCodingMethod.Excluded);
 				int iL = this.AttributeModel.GetAttributeLevelCount(iAtt);
 				this.gridLevels.RowCount = iL;
@@ -294,7 +292,7 @@ namespace BRASATEC.Forms.Controls
 			// row count.
 			String[] colOutput = new String[this.gridAttributes.RowCount];
 			for (int i = 0; i < this.gridAttributes.RowCount; i++)
-				colOutput[i] = (String)this.gridAttributes[0, i].Value;
+				colOutput[i] = (String)this.gridAttributes[colAttLabel.Index, i].Value;
 			Clipboard.SetText(String.Join(Environment.NewLine, colOutput), TextDataFormat.UnicodeText);
 		}
 
@@ -305,7 +303,7 @@ namespace BRASATEC.Forms.Controls
 			// beyond the row count are ignored, and rows beyond the line count keep their labels.
 			String[] colInput = ((Clipboard.GetDataObject().GetData(DataFormats.UnicodeText) as String) ?? String.Empty).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < this.gridAttributes.RowCount && i < colInput.Length; i++)
-				this.gridAttributes[0, i].Value = colInput[i];
+				this.gridAttributes[colAttLabel.Index, i].Value = colInput[i];
 			this.gridAttributes.CurrentCell = null;
 		}
 
@@ -332,7 +330,7 @@ namespace BRASATEC.Forms.Controls
 					this.AttributeModel.SetAttributeLevelLabel(iAtt, iRow, s);
 				}
 				else if (iCol == colValue.Index)
-					this.AttributeModel.SetAttributeLevelValue(iAtt, iRow, (double)this.gridLevels[1, iRow].Value);
+					this.AttributeModel.SetAttributeLevelValue(iAtt, iRow, (double)this.gridLevels[colValue.Index, iRow].Value);
 			}
 		}
 
@@ -351,7 +349,7 @@ namespace BRASATEC.Forms.Controls
 		{
 			String[] colOutput = new String[this.gridLevels.RowCount];
 			for (int i = 0; i < this.gridLevels.RowCount; i++)
-				colOutput[i] = (String)this.gridLevels[0, i].Value;
+				colOutput[i] = (String)this.gridLevels[colLevLabel.Index, i].Value;
 			Clipboard.SetText(String.Join(Environment.NewLine, colOutput), TextDataFormat.UnicodeText);
 		}
 
@@ -359,7 +357,7 @@ namespace BRASATEC.Forms.Controls
 		{
 			String[] colInput = ((Clipboard.GetDataObject().GetData(DataFormats.UnicodeText) as String) ?? String.Empty).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < this.gridLevels.RowCount && i < colInput.Length; i++)
-				this.gridLevels[0, i].Value = colInput[i];
+				this.gridLevels[colLevLabel.Index, i].Value = colInput[i];
 			this.gridLevels.CurrentCell = null;
 		}
 
@@ -383,7 +381,7 @@ namespace BRASATEC.Forms.Controls
 				// Lines that fail to parse under the current culture become 0. For example, "2",
 				// "x", "5" set the values 2, 0 and 5.
 				Double.TryParse(colInput[i], out dVal);
-				this.gridLevels[1, i].Value = dVal;
+				this.gridLevels[colValue.Index, i].Value = dVal;
 			}
 			this.gridLevels.CurrentCell = null;
 			return;
