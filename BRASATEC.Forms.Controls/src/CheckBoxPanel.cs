@@ -59,7 +59,7 @@ namespace BRASATEC.Forms.Controls
 
         bool bMouseOverCheckBox           = false;
 
-        private Rectangle rectCloseBounds = new Rectangle(0, 2, 16, 16);
+        private Rectangle rectCloseBounds = new Rectangle(0, 2, CloseGlyphRenderer.Width, CloseGlyphRenderer.Height);
         private bool bIsMouseOverClose    = false;
         private ToolTip tip               = new ToolTip();
 
@@ -589,7 +589,7 @@ namespace BRASATEC.Forms.Controls
                 case ContentAlignment.Right:
                     // For example, width 350 with a 17 px scroll bar width gives 350 - 8 - 16 - 17
                     // = 309.
-                    rectCloseBounds.X = ClientSize.Width - 8 - 16 - SystemInformation.VerticalScrollBarWidth;
+                    rectCloseBounds.X = ClientSize.Width - 8 - CloseGlyphRenderer.Width - SystemInformation.VerticalScrollBarWidth;
 
                     if ( Parent != null &&
                          Parent is ScrollableControl && (Parent as ScrollableControl).VerticalScroll.Visible )

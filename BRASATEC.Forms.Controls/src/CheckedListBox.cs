@@ -76,7 +76,7 @@ namespace BRASATEC.Forms.Controls
 
             string sItem    = Items[e.Index].ToString();
 
-            bool bIsInvalid = DisabledItems.Contains(e.Index);
+            bool bIsDisabled = DisabledItems.Contains(e.Index);
             bool bSelected  = ((e.State & DrawItemState.Selected) == DrawItemState.Selected);
             bool bChecked   = GetItemChecked(e.Index);
 
@@ -89,7 +89,7 @@ namespace BRASATEC.Forms.Controls
             }
 
 
-            if ( bIsInvalid ||
+            if ( bIsDisabled ||
                  !Enabled      )
             {
                 foreBrush = SystemBrushes.GrayText;
@@ -105,7 +105,7 @@ namespace BRASATEC.Forms.Controls
 
             // A locked entry always shows an empty disabled box, even when it is checked
             // underneath.
-            if ( bIsInvalid )
+            if ( bIsDisabled )
             {
                 state = CheckBoxState.UncheckedDisabled;
             }            

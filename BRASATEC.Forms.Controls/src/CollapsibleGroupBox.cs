@@ -153,23 +153,23 @@ namespace BRASATEC.Forms.Controls
             Graphics g = e.Graphics;
 
             // The box starts 6 px down so its top line runs through the header text.
-            Rectangle textBoxRect = new Rectangle(ClientRectangle.X, ClientRectangle.Y + 6, ClientRectangle.Width, ClientRectangle.Height - 6);            
+            Rectangle boxRect = new Rectangle(ClientRectangle.X, ClientRectangle.Y + 6, ClientRectangle.Width, ClientRectangle.Height - 6);            
 
             if ( DrawBox )
             {
-                GroupBoxRenderer.DrawGroupBox(g, textBoxRect,
+                GroupBoxRenderer.DrawGroupBox(g, boxRect,
                                               (Enabled ? GroupBoxState.Normal : GroupBoxState.Disabled));
             }
 
             // measure text
-            int iTextX = textBoxRect.X + rectToggle.Width + 10;
+            int iTextX = boxRect.X + rectToggle.Width + 10;
             // The caption starts right of the toggle, so x = 0 + 11 + 10 = 21.
             int iTextWidth = Math.Max(1, Convert.ToInt32(g.MeasureString(Text, Font).Width));
 
             // create background around text to overlap groupbox
             using ( SolidBrush backBrush = new SolidBrush(BackColor) )
             {
-                g.FillRectangle(backBrush, iTextX, textBoxRect.Y, iTextWidth + 1, 2);
+                g.FillRectangle(backBrush, iTextX, boxRect.Y, iTextWidth + 1, 2);
             }
 
             // draw text

@@ -241,13 +241,13 @@ namespace BRASATEC.Forms.Controls
 				g.FillRectangle(brush, ClientRectangle);
 
 			// Draw top
-			Rectangle rectTop100 = new Rectangle(0, 0, ClientRectangle.Width, iHeaderHeight);
+			Rectangle rectHeader = new Rectangle(0, 0, ClientRectangle.Width, iHeaderHeight);
 			// Vertical mode puts the first colour at the top, so EndColor is at the top edge and
 			// StartColor at the bottom.
-			using (LinearGradientBrush brush = new LinearGradientBrush(rectTop100,
+			using (LinearGradientBrush brush = new LinearGradientBrush(rectHeader,
 				colorGradientEnd, colorGradientStart,
 				LinearGradientMode.Vertical))
-				g.FillRectangle(brush, rectTop100);
+				g.FillRectangle(brush, rectHeader);
 			
 			// write label
 
@@ -256,7 +256,7 @@ namespace BRASATEC.Forms.Controls
 				sf.LineAlignment = StringAlignment.Center;
 				sf.Trimming = StringTrimming.EllipsisCharacter;
 				g.DrawString( Text, Font, SystemBrushes.ControlText, 
-					new RectangleF( 5, 0, ClientRectangle.Width - 5, 20 ), sf);
+					new RectangleF( 5, 0, ClientRectangle.Width - 5, iHeaderHeight ), sf);
 			}
 
 			// if the close button is enabled, draw it
@@ -379,7 +379,7 @@ namespace BRASATEC.Forms.Controls
 			int w = SystemInformation.VerticalScrollBarWidth;
 			// Right-aligned with an 8-pixel margin and one scroll bar width. For example, width
 			// 350 and bar 17 give x = 350 - 16 - 8 - 17 = 309.
-			rectCloseBounds = new Rectangle(ClientSize.Width - 16 - 8 - w, 2, 16, 16);
+			rectCloseBounds = new Rectangle(ClientSize.Width - CloseGlyphRenderer.Width - 8 - w, 2, CloseGlyphRenderer.Width, CloseGlyphRenderer.Height);
 			if (Parent != null && Parent is ScrollableControl && (Parent as ScrollableControl).VerticalScroll.Visible)
 				rectCloseBounds.Offset(SystemInformation.VerticalScrollBarWidth, 0); // if the parent is a visible scrolling control, move the rect one more SB width over
 

@@ -123,31 +123,31 @@ namespace BRASATEC.Forms.Controls
 				rbs = (isItemChecked) ? RadioButtonState.CheckedHot : RadioButtonState.UncheckedHot;
 			}
 
-			Size bulletBounds = RadioButtonRenderer.GetGlyphSize(e.Graphics, rbs);
+			Size bulletSize = RadioButtonRenderer.GetGlyphSize(e.Graphics, rbs);
 			Point bulletLoc = e.Bounds.Location;
 			bulletLoc.X += 1;
-			bulletLoc.Y += ((e.Bounds.Height - bulletBounds.Height) / 2);
+			bulletLoc.Y += ((e.Bounds.Height - bulletSize.Height) / 2);
 			RadioButtonRenderer.DrawRadioButton(e.Graphics, bulletLoc, rbs);
 			// Remembered so OnMouseDown can tell a click on the bullet from a click on the text;
 			// it is only set once an item has been drawn.
-			this.iGlyphMargin = e.Bounds.X + 2 + bulletBounds.Width;
+			this.iGlyphMargin = e.Bounds.X + 2 + bulletSize.Width;
 
 			SolidBrush foreBrush = new SolidBrush(this.ForeColor);
-			Brush txtColor = foreBrush;
+			Brush txtBrush = foreBrush;
 			if (isItemSelected)
 			{
-				txtColor = SystemBrushes.HighlightText;
+				txtBrush = SystemBrushes.HighlightText;
 			}
 			if (((e.State & DrawItemState.Disabled) == DrawItemState.Disabled) || ((e.State & DrawItemState.Grayed) == DrawItemState.Grayed))
 			{
-				txtColor = SystemBrushes.GrayText;
+				txtBrush = SystemBrushes.GrayText;
 			}
 
 
-			Rectangle rect1 = new Rectangle(e.Bounds.X + 2 + bulletBounds.Width, e.Bounds.Y, e.Bounds.Width - bulletBounds.Width, e.Bounds.Height);
+			Rectangle rectText = new Rectangle(e.Bounds.X + 2 + bulletSize.Width, e.Bounds.Y, e.Bounds.Width - bulletSize.Width, e.Bounds.Height);
 			if (isItemSelected)
 			{
-				e.Graphics.FillRectangle(SystemBrushes.Highlight, rect1);
+				e.Graphics.FillRectangle(SystemBrushes.Highlight, rectText);
 			}
 			string txt = this.Items[e.Index].ToString();
 			if (!String.IsNullOrEmpty(this.DisplayMember))
@@ -156,7 +156,7 @@ namespace BRASATEC.Forms.Controls
 				// item type.
 				txt = this.GetItemText(this.Items[e.Index]);
 			}
-			e.Graphics.DrawString(txt, e.Font, txtColor, rect1, oAlign);
+			e.Graphics.DrawString(txt, e.Font, txtBrush, rectText, oAlign);
 			foreBrush.Dispose();
 
 			e.DrawFocusRectangle();

@@ -19,7 +19,7 @@ namespace BRASATEC.Forms.Controls
 		private const int iHeaderHeight = 20;
 		private int iFullHeight = 200;
 		private int iTextWidth;
-		private Rectangle rectCloseBounds = new Rectangle(0, 2, 16, 16);
+		private Rectangle rectCloseBounds = new Rectangle(0, 2, CloseGlyphRenderer.Width, CloseGlyphRenderer.Height);
 
 		private ToolTip tip = new ToolTip();
 		private bool bMouseOverRadio;
